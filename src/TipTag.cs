@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour of its own; Start and Update are empty.
+/// </summary>
+public class TipTag : MonoBehaviour {
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
