@@ -1,0 +1,4 @@
+public enum eLayer
+{
+	Layer_GUI
+}
