@@ -413,6 +413,8 @@ public class GUIFromXML : MonoBehaviour
     public void ShowHideMapImedita(string s)
     {
         mapNode.visible = s == "1";
+        // OnGUI skips a hidden map, so it no longer updates this.
+        SystemConfigInfo.BShowMap = mapNode.visible;
     }
 
     public void ShowHideMap()

@@ -807,6 +807,11 @@ public class ParseApp
                     NodeStage3D = n;
                 }
 			}
+			else if (n.IsDeleted && pNode != null)
+			{
+				// Listed under its parent all the same, so that UpdateMeshMaterial removes its mesh.
+				pNode.SubNodes.Add(n);
+			}
             // A deleted node's children are skipped. Nodes of an invalid type are not listed, but
             // their children are still parsed with a null parent.
             if (n.IsDeleted)
