@@ -33,6 +33,14 @@ public static class Viewer
 			Engine.Frame();
 	}
 
+	// Frames until nothing loads, then two more so that what was loaded gets drawn.
+	public static void Settle()
+	{
+		for (int i = 0; i < 500 && (SystemConfigInfo.loadBar.ShowLoad || Engine.RunningCoroutines > 0); i++)
+			Engine.Frame();
+		Frames(2);
+	}
+
 	// A click during one frame, then one more frame to draw its result.
 	public static void Click(GUI.Record control)
 	{
