@@ -1,0 +1,80 @@
+using UnityEngine;
+using Xunit;
+
+public class ProjectTests
+{
+	static GameObject Part(string name)
+	{
+		return GameObjectUtils.GetSubGameObject(GameObject.Find("OBJ"), name);
+	}
+
+	static NodeInfo Node(string guid)
+	{
+		return SystemConfigInfo.parseApp.GetNodeInfoFromIDOrGuid(guid + "[" + guid + "]");
+	}
+
+	[Fact]
+	public void ProjectDrawsItsOverlaysAndAppliesItsMaterialsMeshesStageAndIni()
+	{
+		Viewer.Open("project.xml");
+		Assert.Equal(ApplicationMode.DAEPrj, SystemConfigInfo.appMode);
+		Assert.NotNull(Viewer.Drawn("Label", "'Welcome'"));
+		Assert.NotNull(Viewer.ButtonOver("logo.png"));
+
+		Assert.Equal("wood.png", Part("Floor").renderer.material.mainTexture.name);
+		// The mesh picture gives the hidden Sign its colour; the deleted Camera is gone.
+		Assert.False(Part("Sign").activeInHierarchy);
+		Assert.Equal(new Color(1, 0, 1, 1), Part("Sign").renderer.material.color);
+		Assert.Null(Part("Camera"));
+
+		Assert.Equal(new Color(32 / 255f, 32 / 255f, 32 / 255f, 0), SystemConfigInfo.mainCamera.backgroundColor);
+		Assert.False(SystemConfigInfo.g2d.ShowKey);
+		Assert.Equal(12f, SystemConfigInfo.mainCamera.transform.position.magnitude, 3);
+		Assert.Equal(20f, SystemConfigInfo.mainCamera.transform.eulerAngles.x, 3);
+		Assert.Equal(30f, SystemConfigInfo.mainCamera.transform.eulerAngles.y, 3);
+		Assert.Equal(0.5f, Node("g2").alpha);
+	}
+
+	[Fact]
+	public void ImageClickRunsItsScriptThenItsSecondScriptAndTogglesItsPicture()
+	{
+		Viewer.Open("project.xml");
+		Viewer.Click(Viewer.ButtonOver("logo.png"));
+		Assert.Equal("door.png", Part("Floor").renderer.material.mainTexture.name);
+		Assert.True(SystemConfigInfo.mouseCtrl.AutoRotation);
+		Viewer.Frames(1);
+		Assert.NotNull(Viewer.ButtonOver("info.png"));
+
+		Viewer.Click(Viewer.ButtonOver("info.png"));
+		Assert.Equal(new Color(0, 1, 0, 1), Part("Floor").renderer.material.color);
+		Assert.True(Part("Sign").activeInHierarchy);
+		Viewer.Frames(1);
+		Assert.NotNull(Viewer.ButtonOver("logo.png"));
+	}
+
+	[Fact]
+	public void Move3dScriptGlidesTheCamera()
+	{
+		Viewer.Open("project.xml");
+		Viewer.Click(Viewer.ButtonOver("thumb1.png"));
+		Vector3 target = Quaternion.Euler(190, 60, 0) * new Vector3(0, 0, -8);
+		Assert.True(Vector3.Distance(target, SystemConfigInfo.mainCamera.transform.position) > 0.1f);
+		Viewer.Frames(60);
+		Assert.True(Vector3.Distance(target, SystemConfigInfo.mainCamera.transform.position) < 0.01f);
+	}
+
+	[Fact]
+	public void DetailAndLinkClicksOpenTheWindowAndTheUrl()
+	{
+		Viewer.Open("project.xml");
+		Viewer.Click(Viewer.ButtonOver("mapbtn.png"));
+		Viewer.Frames(2);
+		Assert.NotNull(Viewer.Drawn("Window", "'Hall'"));
+		Assert.NotNull(Viewer.Drawn("Texture", "hall.png"));
+
+		Viewer.Click(Viewer.Drawn("Button", "close"));
+		// A tap on the floor in the middle of the screen runs its node: MotionType 2 opens its link.
+		FingerGestures.RaiseTap(new Vector2(Screen.width / 2, Screen.height / 2), 0);
+		Assert.Equal("http://shop.example/floor", Application.openedURLs[0]);
+	}
+}
