@@ -56,8 +56,9 @@ public class TriPoly {
 			int cutAxis = 0;
 			int w1;
 			int h1;
-			// Ties fall through to the last branch, so with w == h == d the cut axis is z.
-			if (w > h && w > d) {
+			// A polygon as wide as it is high, and flat in z, takes the first branch; other ties
+			// fall through to the last, so with w == h == d the cut axis is z.
+			if (w >= h && w > d) {
 				cutAxis = 0;
 				if (h > d) {
 					w1 = 1;
