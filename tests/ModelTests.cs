@@ -82,6 +82,10 @@ public class ModelTests
 		FingerGestures.RaiseFingerDragEnd(0, new Vector2(500, 410));
 		Assert.True(SystemConfigInfo.mainCamera.transform.position.z > start.z);
 
+		Viewer.Click(Viewer.Drawn("Button", "'Orbit'"));
+		Assert.Equal(0, SystemConfigInfo.mouseCtrl.mode);
+		Assert.Null(Viewer.Drawn("RepeatButton", "'Up'"));
+		Viewer.Click(Viewer.Drawn("Button", "'Walk'"));
 		Viewer.Click(Viewer.Drawn("Button", "'Home'"));
 		Assert.Equal(0, SystemConfigInfo.mouseCtrl.mode);
 		Assert.Equal(-Vector3.Distance(Vector3.zero, new Vector3(0, 1, 10)), SystemConfigInfo.mainCamera.transform.position.z, 3);
