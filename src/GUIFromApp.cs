@@ -259,6 +259,8 @@ public class GUIFromApp : MonoBehaviour {
 			case "picchange":
 				if (tmpPano.Type == NodeType.ButtonImage || tmpPano.Type == NodeType.Image) {
 					tmpPano.src = args[2];
+					// CheckSrc keeps the image it found, so it is cleared for the new picture.
+					tmpPano.content.image = null;
 				} else if (tmpPano.Type == NodeType.MeshObject) {
 					GameObject obj;
 					obj = GetDoGameObject(tmpPano.Name);

@@ -44,6 +44,8 @@ public class ProjectTests
 		Assert.True(SystemConfigInfo.mouseCtrl.AutoRotation);
 		Viewer.Frames(1);
 		Assert.NotNull(Viewer.ButtonOver("info.png"));
+		Assert.Null(Viewer.Drawn("Texture", "mapbtn.png"));
+		Assert.NotNull(Viewer.ButtonOver("door.png"));
 
 		Viewer.Click(Viewer.ButtonOver("info.png"));
 		Assert.Equal(new Color(0, 1, 0, 1), Part("Floor").renderer.material.color);
