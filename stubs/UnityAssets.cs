@@ -33,7 +33,6 @@ namespace UnityEngine
 		}
 
 		public void SetPixel(int x, int y, Color color) { pixels[y * w + x] = color; }
-		public Color GetPixel(int x, int y) { return pixels[y * w + x]; }
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 
 		// As the engine's: the size changes and the content is left blank.
@@ -156,9 +155,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return true; } }
 		public float progress { get { return 1f; } }
-		public string text { get { return bytes == null ? string.Empty : Encoding.UTF8.GetString(bytes); } }
 
 		// A new texture from the bytes, named after the address's file.
 		public Texture2D texture

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public string text = string.Empty;
 		public Texture image;
 		public GUIContent() { }
-		public GUIContent(string text) { this.text = text; }
 	}
 
 	public static class GUI

@@ -20,7 +20,6 @@ namespace UnityEngine
 		}
 
 		public void SetTriangles(int[] triangles, int submesh) { subMeshes[submesh] = triangles; }
-		public int[] GetTriangles(int submesh) { return subMeshes[submesh]; }
 		public int[] triangles { get { return subMeshes.SelectMany(t => t).ToArray(); } }
 
 		public void RecalculateBounds()

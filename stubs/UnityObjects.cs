@@ -46,7 +46,6 @@ namespace UnityEngine
 		private bool _active = true;
 		internal readonly List<Component> components = new List<Component>();
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
