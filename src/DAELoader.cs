@@ -117,7 +117,7 @@ public class DAELoader : MonoBehaviour {
 		XmlNode matrix = Child(node, "matrix");
 		if (matrix != null) {
 			// The readers split on single spaces.
-			string s = string.Join(" ", matrix.InnerText.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+			string s = string.Join(" ", Words(matrix.InnerText));
 			if (isZUp) {
 				go.transform.FromMatrix4x4(CCommon.StringArray2Matrix4_ZUp(s), false);
 			} else {
@@ -302,7 +302,7 @@ public class DAELoader : MonoBehaviour {
 				slot.texture = CCommon.ResolvePath(initFrom.InnerText.Trim(), basePath);
 			}
 		} else if (color != null) {
-			string[] rgb = color.InnerText.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] rgb = Words(color.InnerText);
 			slot.color = (Color)CCommon.GetString3Color(rgb[0], rgb[1], rgb[2]);
 		}
 		return slot;
@@ -321,7 +321,7 @@ public class DAELoader : MonoBehaviour {
 		XmlNode source = Find(mesh, "source", url);
 		XmlNode accessor = source.SelectSingleNode(".//*[local-name()='accessor']");
 		stride = accessor != null && Attr(accessor, "stride").Length > 0 ? int.Parse(Attr(accessor, "stride")) : 1;
-		string[] parts = Child(source, "float_array").InnerText.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+		string[] parts = Words(Child(source, "float_array").InnerText);
 		float[] values = new float[parts.Length];
 		for (int i = 0; i < parts.Length; i++) {
 			values[i] = float.Parse(parts[i]);
@@ -330,12 +330,17 @@ public class DAELoader : MonoBehaviour {
 	}
 	
 	private static int[] Ints(string s) {
-		string[] parts = s.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+		string[] parts = Words(s);
 		int[] values = new int[parts.Length];
 		for (int i = 0; i < parts.Length; i++) {
 			values[i] = int.Parse(parts[i]);
 		}
 		return values;
+	}
+	
+	// The text's numbers, however they are spaced.
+	private static string[] Words(string s) {
+		return s.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 	}
 	
 	private static float Number(XmlNode node, float value) {
