@@ -255,6 +255,7 @@ public class GUIFromXML : MonoBehaviour
         arrFiles = new ArrayList();
         arrCurPanoFiles = new ArrayList();
         arrNodes = new ArrayList();
+        mapNode = null;
     }
 
     public void ClearAllPanoInfo()
@@ -834,8 +835,8 @@ public class GUIFromXML : MonoBehaviour
                         CreateThumbList(n);
                         break;
                     case NodeType.Map:
-                        // The map's rect, alpha and scale are set up only the first time a Map
-                        // node is drawn.
+                        // The map's rect, alpha and scale are set up only the first time a
+                        // document's Map node is drawn.
                         if (mapNode == null)
                         {
                             _mapRect = new Rect(n.rect.x, n.rect.y, n.rect.width, n.rect.height);
