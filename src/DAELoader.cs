@@ -59,7 +59,12 @@ public class DAELoader : MonoBehaviour {
 	
 	public void Load(string url, string text) {
 		doc = new XmlDocument();
-		doc.LoadXml(text);
+		try {
+			doc.LoadXml(text);
+		} catch (XmlException e) {
+			Debug.Log("Load DAE Error: " + url + " " + e.Message);
+			return;
+		}
 		basePath = CCommon.GetBasePath(url);
 		arrSlots = new ArrayList();
 		XmlNode root = doc.DocumentElement;
@@ -148,10 +153,13 @@ public class DAELoader : MonoBehaviour {
 		}
 		// The file's camera looks down its own -Z, up its Y; the engine's down +Z. After the
 		// axis conversion that is a half turn about Y for Y_UP, a quarter turn about X for Z_UP.
+		// The view then moves under OBJ with the same world placement, so that a project that
+		// deletes the camera's node keeps it.
 		GameObject view = new GameObject(go.name + "_view");
 		view.transform.parent = go.transform;
 		view.transform.localPosition = Vector3.zero;
 		view.transform.localRotation = isZUp ? Quaternion.Euler(90, 0, 0) : Quaternion.Euler(0, 180, 0);
+		view.transform.parent = transform;
 		cameraInfo.transform = view.transform;
 	}
 	
@@ -299,7 +307,7 @@ public class DAELoader : MonoBehaviour {
 			}
 			XmlNode initFrom = Child(Find("library_images", "image", image), "init_from");
 			if (initFrom != null) {
-				slot.texture = CCommon.ResolvePath(initFrom.InnerText.Trim(), basePath);
+				slot.texture = CCommon.ResolvePath(WWW.UnEscapeURL(initFrom.InnerText.Trim()), basePath);
 			}
 		} else if (color != null) {
 			string[] rgb = Words(color.InnerText);

@@ -33,6 +33,12 @@ public class ProjectTests
 		Assert.Equal(20f, SystemConfigInfo.mainCamera.transform.eulerAngles.x, 3);
 		Assert.Equal(30f, SystemConfigInfo.mainCamera.transform.eulerAngles.y, 3);
 		Assert.Equal(0.5f, Node("g2").alpha);
+
+		// A project whose model file is missing still draws its texts and images.
+		Viewer.Open(Viewer.Variant("project.xml", "nomodel.xml", "model.dae", "missing.dae"));
+		Assert.NotNull(Viewer.Drawn("Label", "'Welcome'"));
+		Assert.NotNull(Viewer.ButtonOver("logo.png"));
+		Assert.Contains(Debug.logs, l => l.StartsWith("Load DAE Error"));
 	}
 
 	[Fact]
