@@ -154,6 +154,9 @@ public class GUIFromApp : MonoBehaviour {
 		foreach (NodeInfo subNode in parseApp.arrNodes) {
 			switch (subNode.Type) {
 			case NodeType.Text:
+				if (!SystemConfigInfo.guiXML.GetNodeVisible(subNode)) {
+					break;
+				}
 				// GUI.color is global IMGUI state. It is restored afterwards so the alpha does not
 				// leak onto later items.
 				Color oldC = GUI.color;
@@ -164,7 +167,7 @@ public class GUIFromApp : MonoBehaviour {
 				GUI.color = oldC;
 				break;
 			case NodeType.Image:
-				if (CheckSrc(subNode)) {
+				if (SystemConfigInfo.guiXML.GetNodeVisible(subNode) && CheckSrc(subNode)) {
 					oldC = GUI.color;
 					if (subNode.alpha < 1) {
 						GUI.color = new Color(1, 1, 1, subNode.alpha);
