@@ -69,15 +69,19 @@ public class PanoTests
 		Assert.True(SystemConfigInfo.BShowMap);
 		Assert.NotNull(Viewer.Drawn("Texture", "map.png"));
 
-		// After Back, a second document's map is set up from its own node and hides by its button.
+		// After Back, a second document's map is set up from its own node and hides and shows by its button.
 		Viewer.Click(Viewer.Drawn("Toggle", "'...'"));
 		Viewer.Click(Viewer.Drawn("Button", "'Back'"));
 		SystemConfigInfo.androidCtrl.message(Viewer.Data(Viewer.Variant("pano.xml", "pano2.xml", "800,20,200,200", "600,40,100,100")));
 		Viewer.Settle();
 		Assert.Equal(new Rect(600, 40, 100, 100), Viewer.Drawn("Texture", "map.png").rect);
-		Viewer.Click(Viewer.ButtonOver("mapbtn.png"));
+		mapButton = Viewer.ButtonOver("mapbtn.png");
+		Viewer.Click(mapButton);
 		Viewer.Frames(SystemConfigInfo.OnceTweenFrame);
 		Assert.Null(Viewer.Drawn("Texture", "map.png"));
+		Viewer.Click(mapButton);
+		Viewer.Frames(30);
+		Assert.Equal(new Rect(600, 40, 100, 100), Viewer.Drawn("Texture", "map.png").rect);
 	}
 
 	[Fact]
