@@ -248,7 +248,6 @@ public class MouseOrbit : MonoBehaviour
         zoomDelta = 0F;
         OnAutoMove = false;
         cameraCollider.enabled = true;
-        y = 0f; x = 0f;
     }
 
 
@@ -466,10 +465,8 @@ public class MouseOrbit : MonoBehaviour
         mainCamera.fieldOfView = cameraInfo.fov;
         mainCamera.far = cameraInfo.ZFar * 10;
 
-        // These are quaternion components, not Euler angles, assigned to the orbit angles in
-        // degrees.
-        x = cameraInfo.transform.rotation.y;
-        y = cameraInfo.transform.rotation.x;
+        x = cameraInfo.transform.eulerAngles.y;
+        y = Mathf.DeltaAngle(0f, cameraInfo.transform.eulerAngles.x);
 
         SetDistanceParams();
         ClearMotion();
@@ -512,8 +509,8 @@ public class MouseOrbit : MonoBehaviour
             this.mainCamera.transform.position = DAELoader.cameraInfo.transform.position;
             this.mainCamera.transform.rotation = DAELoader.cameraInfo.transform.rotation;
 
-            x = DAELoader.cameraInfo.transform.rotation.y;
-            y = DAELoader.cameraInfo.transform.rotation.x;
+            x = DAELoader.cameraInfo.transform.eulerAngles.y;
+            y = Mathf.DeltaAngle(0f, DAELoader.cameraInfo.transform.eulerAngles.x);
         }
         else
         {

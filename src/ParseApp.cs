@@ -1098,7 +1098,11 @@ public class ParseApp
 	//在DAE 里按名称MESH的名字找NodeInfo
 	public NodeInfo Get3DNodeInfoFromName(string s)
 	{
-		// Node3DFile must already be set by a parse, or this throws.
+		// With no project parsed there is no node to find.
+		if(Node3DFile == null)
+		{
+			return null;
+		}
 		for(int i=0; i<Node3DFile.SubNodes.Count; i++)
 		{
 			if(((NodeInfo)Node3DFile.SubNodes[i]).Name == s)

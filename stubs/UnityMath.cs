@@ -16,6 +16,7 @@ namespace UnityEngine
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
+		public static float DeltaAngle(float current, float target) { float d = (target - current) % 360f; if (d > 180f) d -= 360f; if (d < -180f) d += 360f; return d; }
 		public static float Tan(float f) { return (float)Math.Tan(f); }
 	}
 

@@ -35,6 +35,11 @@ public class ModelTests
 		Assert.Equal(45f, SystemConfigInfo.mainCamera.fieldOfView);
 		Assert.Equal(2000f, SystemConfigInfo.mainCamera.far);
 		Assert.False(SystemConfigInfo.loadBar.ShowLoad);
+
+		// A tap on the model, with no project, does nothing.
+		int logged = Debug.logs.Count;
+		FingerGestures.RaiseTap(new Vector2(Screen.width / 2, Screen.height / 2), 0);
+		Assert.Equal(logged, Debug.logs.Count);
 	}
 
 	[Fact]
@@ -80,7 +85,7 @@ public class ModelTests
 		FingerGestures.RaiseFingerDragMove(0, new Vector2(500, 410), new Vector2(0, 10));
 		Viewer.Frames(2);
 		FingerGestures.RaiseFingerDragEnd(0, new Vector2(500, 410));
-		Assert.True(SystemConfigInfo.mainCamera.transform.position.z > start.z);
+		Assert.True(Vector3.Dot(SystemConfigInfo.mainCamera.transform.position - start, SystemConfigInfo.mainCamera.transform.forward) > 0);
 
 		Viewer.Click(Viewer.Drawn("Button", "'Orbit'"));
 		Assert.Equal(0, SystemConfigInfo.mouseCtrl.mode);
@@ -88,7 +93,9 @@ public class ModelTests
 		Viewer.Click(Viewer.Drawn("Button", "'Walk'"));
 		Viewer.Click(Viewer.Drawn("Button", "'Home'"));
 		Assert.Equal(0, SystemConfigInfo.mouseCtrl.mode);
-		Assert.Equal(-Vector3.Distance(Vector3.zero, new Vector3(0, 1, 10)), SystemConfigInfo.mainCamera.transform.position.z, 3);
+		// Home is on the file camera's side: yaw 180, from (0, 1, 10) looking along -z.
+		Assert.Equal(Vector3.Distance(Vector3.zero, new Vector3(0, 1, 10)), SystemConfigInfo.mainCamera.transform.position.z, 3);
+		Assert.Equal(180f, SystemConfigInfo.mainCamera.transform.eulerAngles.y, 3);
 
 		Viewer.Click(Viewer.Drawn("Button", "'Back'"));
 		Assert.Equal("StartActivity http://back.example/list", Viewer.LastAndroidCall());
@@ -113,7 +120,8 @@ public class ModelTests
 		FingerGestures.RaiseFingerDragMove(0, new Vector2(520, 400), new Vector2(20, 0));
 		Engine.Frame();
 		FingerGestures.RaiseFingerDragEnd(0, new Vector2(520, 400));
-		Assert.Equal(10f, SystemConfigInfo.mainCamera.transform.eulerAngles.y, 3);
+		// The orbit starts at the file camera's yaw of 180.
+		Assert.Equal(190f, SystemConfigInfo.mainCamera.transform.eulerAngles.y, 3);
 		Assert.Equal(20f, SystemConfigInfo.mainCamera.transform.position.magnitude, 3);
 
 		FingerGestures.RaisePinchBegin(new Vector2(400, 300), new Vector2(600, 400));
