@@ -147,7 +147,7 @@ public class AndroidInterface : MonoBehaviour {
 		}
 		// "a.xml?returl=x&Fov=30" gives ModelUrl "a.xml", WebUrl "x" and urlParam["fov"]="30".
 		// Keys are lowercased, a value keeps only the text up to its next '=', and a repeated key
-		// makes Add throw.
+		// keeps its last value.
 		string[] tmpParams = str.Split(new char[] { '&', '?' });
 		int Len = tmpParams.Length;
 		if (Len==0)
@@ -169,7 +169,7 @@ public class AndroidInterface : MonoBehaviour {
 					WebUrl = param[1];
 			}
 			else
-				urlParam.Add(param[0].ToLower(), param[1]);
+				urlParam[param[0].ToLower()] = param[1];
 		}
 		
 	}
