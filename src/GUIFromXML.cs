@@ -677,7 +677,10 @@ public class GUIFromXML : MonoBehaviour
                 switch (subNode.Type)
                 {
                     case NodeType.Text:
-                        SystemConfigInfo.label3D.CreateItem(subNode);
+                        if (subNode.visible)
+                        {
+                            SystemConfigInfo.label3D.CreateItem(subNode);
+                        }
                         break;
                     case NodeType.Sprite:
                         if (subNode.visible && CheckSrc(subNode))
@@ -760,9 +763,10 @@ public class GUIFromXML : MonoBehaviour
                 switch (n.Type)
                 {
                     case NodeType.CubeImage:
-                        // This is added on every GUI event of every frame, so the list keeps
-                        // growing with repeated srcs.
-                        arrMemoCubeImage.Add(n.src);
+                        if (!arrMemoCubeImage.Contains(n.src))
+                        {
+                            arrMemoCubeImage.Add(n.src);
+                        }
                         CreatePanoCube(n);
                         break;
                     case NodeType.Image:
