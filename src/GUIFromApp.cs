@@ -105,7 +105,7 @@ public class GUIFromApp : MonoBehaviour {
 				if (!n.visible && obj != null) {
 					obj.active = false;
 				}
-				if (obj != null && n.HasMaterialSrc()) {
+				if (obj != null && obj.renderer != null && n.HasMaterialSrc()) {
 					CreateMaterial.CreateNodeInfoMaterial(obj, n);
 				}
 			}			
