@@ -278,7 +278,7 @@ public class CreateMaterial
 
         Cubemap cm = new Cubemap(CubeImageSize, TextureFormat.RGBA32, false);
 
-        // A missing face becomes a blank 2x2 texture, then gets resized to CubeImageSize like the
+        // A missing face becomes a blank 2x2 texture, then is sampled to CubeImageSize like the
         // others.
         if (FrontPZ == null)
             FrontPZ = new Texture2D(2, 2);
@@ -292,23 +292,13 @@ public class CreateMaterial
             UpPY = new Texture2D(2, 2);
         if (BottomNY == null)
             BottomNY = new Texture2D(2, 2);
-        // Resize changes the shared library textures themselves, so the same images used elsewhere
-        // are altered too.
-        FrontPZ.Resize(CubeImageSize, CubeImageSize);
-        BackNZ.Resize(CubeImageSize, CubeImageSize);
-        LeftPX.Resize(CubeImageSize, CubeImageSize);
-        RightNX.Resize(CubeImageSize, CubeImageSize);
-        UpPY.Resize(CubeImageSize, CubeImageSize);
-        BottomNY.Resize(CubeImageSize, CubeImageSize);
-
-        TextureToCubemap(cm, CubemapFace.PositiveZ, FrontPZ);
-        TextureToCubemap(cm, CubemapFace.NegativeZ, BackNZ);
-        // Faces are mapped as written: the Left/Right images go to the Y faces and the Up/Bottom
-        // images to the X faces.
-        TextureToCubemap(cm, CubemapFace.PositiveY, LeftPX);
-        TextureToCubemap(cm, CubemapFace.NegativeY, RightNX);
-        TextureToCubemap(cm, CubemapFace.PositiveX, UpPY);
-        TextureToCubemap(cm, CubemapFace.NegativeX, BottomNY);
+        // Each face is a new texture, so the shared library textures keep their size and pixels.
+        TextureToCubemap(cm, CubemapFace.PositiveZ, CubeFace(FrontPZ));
+        TextureToCubemap(cm, CubemapFace.NegativeZ, CubeFace(BackNZ));
+        TextureToCubemap(cm, CubemapFace.PositiveX, CubeFace(LeftPX));
+        TextureToCubemap(cm, CubemapFace.NegativeX, CubeFace(RightNX));
+        TextureToCubemap(cm, CubemapFace.PositiveY, CubeFace(UpPY));
+        TextureToCubemap(cm, CubemapFace.NegativeY, CubeFace(BottomNY));
 
 
         mt.SetTexture("_Cube", cm);
@@ -320,6 +310,18 @@ public class CreateMaterial
 
         return mt;
     }
+    /// <summary>
+    /// A CubeImageSize texture sampled from img.
+    /// </summary>
+    static Texture2D CubeFace(Texture2D img)
+    {
+        Texture2D face = new Texture2D(CubeImageSize, CubeImageSize);
+        for (int y = 0; y < CubeImageSize; y++)
+            for (int x = 0; x < CubeImageSize; x++)
+                face.SetPixel(x, y, img.GetPixelBilinear((x + 0.5f) / CubeImageSize, (y + 0.5f) / CubeImageSize));
+        return face;
+    }
+
     /// <summary>
     /// Any SetPixels failure is swallowed and that face keeps its initial contents.
     /// </summary>

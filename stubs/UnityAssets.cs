@@ -35,13 +35,21 @@ namespace UnityEngine
 		public void SetPixel(int x, int y, Color color) { pixels[y * w + x] = color; }
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 
-		// As the engine's: the size changes and the content is left blank.
-		public bool Resize(int width, int height)
+		// Filtered colour at normalised coordinates, pixel centres at (i + 0.5) / size; repeats
+		// beyond the edges, the engine's default wrap mode.
+		public Color GetPixelBilinear(float u, float v)
 		{
-			w = width;
-			h = height;
-			pixels = new Color[width * height];
-			return true;
+			float fx = u * w - 0.5f, fy = v * h - 0.5f;
+			int x0 = (int)Math.Floor(fx), y0 = (int)Math.Floor(fy);
+			float tx = fx - x0, ty = fy - y0;
+			return Lerp(Lerp(Texel(x0, y0), Texel(x0 + 1, y0), tx), Lerp(Texel(x0, y0 + 1), Texel(x0 + 1, y0 + 1), tx), ty);
+		}
+
+		Color Texel(int x, int y) { return pixels[((y % h + h) % h) * w + (x % w + w) % w]; }
+
+		static Color Lerp(Color a, Color b, float t)
+		{
+			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
 
 		// Decodes PNG, JPEG or BMP bytes into this texture; false when they are no image.

@@ -34,6 +34,19 @@ public class ProjectTests
 		Assert.Equal(30f, SystemConfigInfo.mainCamera.transform.eulerAngles.y, 3);
 		Assert.Equal(0.5f, Node("g2").alpha);
 
+		// An environment map puts each image on its named face; logo.png, also drawn in 2D, keeps its pixels.
+		Viewer.Open(Viewer.Variant("project.xml", "envmap.xml", "diffuseMap=\"wood.png\"",
+			"diffuseMap=\"wood.png\" environmentMap=\"p1_left.png,p1_right.png,p1_front.png,p1_back.png,p1_top.png,logo.png\""));
+		Cubemap cube = (Cubemap)Part("Floor").renderer.material.GetTexture("_Cube");
+		Assert.Equal(new Color32(200, 80, 0, 255), (Color32)cube.GetPixels(CubemapFace.PositiveX)[100]);
+		Assert.Equal(new Color32(200, 120, 0, 255), (Color32)cube.GetPixels(CubemapFace.NegativeX)[100]);
+		Assert.Equal(new Color32(200, 160, 0, 255), (Color32)cube.GetPixels(CubemapFace.PositiveY)[100]);
+		Assert.Equal(new Color32(255, 255, 255, 255), (Color32)cube.GetPixels(CubemapFace.NegativeY)[100]);
+		Assert.Equal(new Color32(200, 0, 0, 255), (Color32)cube.GetPixels(CubemapFace.PositiveZ)[100]);
+		Texture2D logo = (Texture2D)Node("g9").content.image;
+		Assert.Equal(8, logo.width);
+		Assert.All(logo.GetPixels(), c => Assert.Equal(new Color32(255, 255, 255, 255), (Color32)c));
+
 		// A project whose model file is missing still draws its texts and images.
 		Viewer.Open(Viewer.Variant("project.xml", "nomodel.xml", "model.dae", "missing.dae"));
 		Assert.NotNull(Viewer.Drawn("Label", "'Welcome'"));
