@@ -281,27 +281,27 @@ public static class CCommon
 	}
 	
 	/// <summary>
-	/// Swaps rows 2 and 3 of the 16-value list, tokens 8..11 with 12..15, before the row-major
+	/// Swaps the y and z rows of the 16-value list, tokens 4..7 with 8..11, before the row-major
 	/// read.
 	/// </summary>
 	public static Matrix4x4 String2Matrix4_ZUp(string str)
 	{
 		string[] transformMatrix=str.Split(" "[0]);
 
-		string se=transformMatrix[15];
-		string sd=transformMatrix[14];
-		string sc=transformMatrix[13];
-		string sb=transformMatrix[12];
+		string se=transformMatrix[11];
+		string sd=transformMatrix[10];
+		string sc=transformMatrix[9];
+		string sb=transformMatrix[8];
 		
-		transformMatrix[15]=transformMatrix[11];
-		transformMatrix[14]=transformMatrix[10];
-		transformMatrix[13]=transformMatrix[9];
-		transformMatrix[12]=transformMatrix[8];
+		transformMatrix[11]=transformMatrix[7];
+		transformMatrix[10]=transformMatrix[6];
+		transformMatrix[9]=transformMatrix[5];
+		transformMatrix[8]=transformMatrix[4];
 		
-		transformMatrix[11]=se;
-		transformMatrix[10]=sd;
-		transformMatrix[9]=sc;
-		transformMatrix[8]=sb;
+		transformMatrix[7]=se;
+		transformMatrix[6]=sd;
+		transformMatrix[5]=sc;
+		transformMatrix[4]=sb;
 		
 
 		return CCommon.StringArray2Matrix4(transformMatrix);

@@ -31,6 +31,8 @@ public class HelperTests
 		Matrix4x4 z = CCommon.StringArray2Matrix4_ZUp(s);
 		Assert.Equal(3f, z.m13);
 		Assert.Equal(2f, z.m23);
+		// The string form swaps the same y and z rows and keeps the bottom row.
+		Assert.Equal(z, CCommon.String2Matrix4_ZUp(s));
 
 		// A quarter turn about y, then (-1, 2, 3) after the axis conversion.
 		GameObject go = new GameObject("placed");
