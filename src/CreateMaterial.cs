@@ -112,12 +112,15 @@ public class CreateMaterial
                 break;
         }
         // Every material slot gets the same shared instance; slot 0 is set through material and
-        // the loop starts at 1.
+        // the loop starts at 1. The renderer hands out a copy of its materials, so the copy is set
+        // back.
         gb.renderer.material = temp;
-        for (int i = 1; i < gb.renderer.materials.Length; i++)
+        Material[] materials = gb.renderer.materials;
+        for (int i = 1; i < materials.Length; i++)
         {
-            gb.renderer.materials[i] = temp;
+            materials[i] = temp;
         }
+        gb.renderer.materials = materials;
 
     }
 
@@ -128,10 +131,12 @@ public class CreateMaterial
 
 
         gb.renderer.material = CreateMaterial;
-        for (int i = 1; i < gb.renderer.materials.Length; i++)
+        Material[] materials = gb.renderer.materials;
+        for (int i = 1; i < materials.Length; i++)
         {
-            gb.renderer.materials[i] = CreateMaterial;
+            materials[i] = CreateMaterial;
         }
+        gb.renderer.materials = materials;
 
         return CreateMaterial;
     }

@@ -45,11 +45,14 @@ public class DAELoader : MonoBehaviour {
 			bLoadTextures = false;
 			SystemConfigInfo.loadBar.ShowLoad = false;
 			foreach (MaterialSlot slot in arrSlots) {
+				// The renderer hands out a copy of its materials, so the changed copy is set back.
+				Material[] materials = slot.renderer.materials;
 				if (slot.texture.Length > 0) {
-					slot.renderer.materials[slot.index] = CreateMaterial.CreateDiffuseMaterial(SystemConfigInfo.loader.GetTexture2DFromLib(slot.texture), null, null, "mt1" + slot.texture);
+					materials[slot.index] = CreateMaterial.CreateDiffuseMaterial(SystemConfigInfo.loader.GetTexture2DFromLib(slot.texture), null, null, "mt1" + slot.texture);
 				} else if (slot.color != null) {
-					slot.renderer.materials[slot.index] = CreateMaterial.CreateDiffuseMaterial(null, null, slot.color, "mt1");
+					materials[slot.index] = CreateMaterial.CreateDiffuseMaterial(null, null, slot.color, "mt1");
 				}
+				slot.renderer.materials = materials;
 			}
 			SystemConfigInfo.androidCtrl.LoadFileOK();
 		} else {
@@ -190,9 +193,9 @@ public class DAELoader : MonoBehaviour {
 		m.RecalculateBounds();
 		go.AddComponent<MeshFilter>().mesh = m;
 		MeshRenderer renderer = go.AddComponent<MeshRenderer>();
-		renderer.materials = new Material[groups.Count];
+		Material[] materials = new Material[groups.Count];
 		for (int i = 0; i < groups.Count; i++) {
-			renderer.materials[i] = new Material(Shader.Find("Diffuse"));
+			materials[i] = new Material(Shader.Find("Diffuse"));
 			if (AutoMapMaterial) {
 				MaterialSlot slot = ReadMaterial(instance, symbols[i]);
 				slot.renderer = renderer;
@@ -200,6 +203,7 @@ public class DAELoader : MonoBehaviour {
 				arrSlots.Add(slot);
 			}
 		}
+		renderer.materials = materials;
 		go.AddComponent<MeshCollider>().sharedMesh = m;
 	}
 	

@@ -81,9 +81,12 @@ public class GUIFromApp : MonoBehaviour {
 					}
 					if (hasColor || bmp != null) {
 						// The first branch needs more than one material and an in-range slot. A
-						// single-material renderer is handled only for slot 0.
+						// single-material renderer is handled only for slot 0. The renderer hands
+						// out a copy of its materials, so the changed copy is set back.
 						if (iPos < obj.renderer.materials.Length && obj.renderer.materials.Length > 1) {
-							obj.renderer.materials[iPos] = CreateMaterial.CreateColorDiffuseMaterial(sNewValue, bmp, hasColor);
+							Material[] materials = obj.renderer.materials;
+							materials[iPos] = CreateMaterial.CreateColorDiffuseMaterial(sNewValue, bmp, hasColor);
+							obj.renderer.materials = materials;
 						} else if (iPos == 0) {
 							obj.renderer.material = CreateMaterial.CreateColorDiffuseMaterial(sNewValue, bmp, hasColor);
 						}

@@ -303,12 +303,20 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public Material[] materials = new Material[0];
+		Material[] slots = new Material[0];
+
+		// As in the engine, a copy of the slots: a change to the array is kept only when it is
+		// assigned back.
+		public Material[] materials
+		{
+			get { return (Material[])slots.Clone(); }
+			set { slots = (Material[])value.Clone(); }
+		}
 
 		public Material material
 		{
-			get { return materials.Length > 0 ? materials[0] : null; }
-			set { if (materials.Length == 0) materials = new Material[1]; materials[0] = value; }
+			get { return slots.Length > 0 ? slots[0] : null; }
+			set { if (slots.Length == 0) slots = new Material[1]; slots[0] = value; }
 		}
 
 		// The world box of the mesh that this object's MeshFilter holds.
@@ -317,7 +325,7 @@ namespace UnityEngine
 		internal override Component CloneFor(GameObject owner)
 		{
 			Renderer r = (Renderer)base.CloneFor(owner);
-			r.materials = materials.Select(m => m == null ? null : new Material(m)).ToArray();
+			r.slots = slots.Select(m => m == null ? null : new Material(m)).ToArray();
 			return r;
 		}
 	}

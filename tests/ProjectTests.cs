@@ -47,6 +47,14 @@ public class ProjectTests
 		Assert.Equal(8, logo.width);
 		Assert.All(logo.GetPixels(), c => Assert.Equal(new Color32(255, 255, 255, 255), (Color32)c));
 
+		// Meshes of two material slots: the node material fills both, the mesh picture its own slot.
+		Viewer.Variant(Viewer.Variant("model.dae", "multi.dae", "<p>0 0 1 1 2 2 0 0 2 2 3 3</p>",
+			"<p>0 0 1 1 2 2</p></triangles><triangles material=\"red-sym\" count=\"1\"><input semantic=\"VERTEX\" source=\"#quad-vtx\" offset=\"0\"/><p>0 2 3</p>"),
+			"multi.dae", "#penta-mesh", "#quad-mesh");
+		Viewer.Open(Viewer.Variant(Viewer.Variant("project.xml", "multi.xml", "model.dae", "multi.dae"), "multi.xml", "ParamsSurface=\"0\"", "ParamsSurface=\"1\""));
+		Assert.Equal("wood.png", Part("Floor").renderer.materials[1].mainTexture.name);
+		Assert.Equal(new Color(1, 0, 1, 1), Part("Sign").renderer.materials[1].color);
+
 		// A project whose model file is missing still draws its texts and images.
 		Viewer.Open(Viewer.Variant("project.xml", "nomodel.xml", "model.dae", "missing.dae"));
 		Assert.NotNull(Viewer.Drawn("Label", "'Welcome'"));
