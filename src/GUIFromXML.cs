@@ -187,9 +187,9 @@ public class GUIFromXML : MonoBehaviour
     /// </summary>
     private void ParseXML()
     {
-        // Only the document's first child is walked, and each of its children becomes a top-level
-        // node. A leading comment or declaration would be taken as the root instead.
-        XmlNode rootNode = SystemConfigInfo.parsePano.panoDoc.FirstChild; //列出XML中的根,不然XML中的注释也得到
+        // Only the document's root element is walked, and each of its children becomes a top-level
+        // node.
+        XmlNode rootNode = SystemConfigInfo.parsePano.panoDoc.DocumentElement; //列出XML中的根,不然XML中的注释也得到
         if (rootNode == null)
         {
             return;
@@ -203,7 +203,7 @@ public class GUIFromXML : MonoBehaviour
             CurXmlNode = rootNode.ChildNodes.Item(i);
             // A top-level node without an id gets an empty RootID, which makes its files load for
             // every scene.
-            if (CurXmlNode.Attributes["id"] != null)
+            if (CurXmlNode.Attributes != null && CurXmlNode.Attributes["id"] != null)
             {
                 sPanoID = CurXmlNode.Attributes["id"].Value;
             }

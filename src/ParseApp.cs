@@ -731,17 +731,17 @@ public class ParseApp
 
         appDoc = xmlDoc;
         
-        // The root is the first child of the first child, while the width and height come from the
-        // first child itself. A missing or non-integer size marks the document as not an app and
+        // The root is the first child of the root element, while the width and height come from the
+        // root element itself. A missing or non-integer size marks the document as not an app and
         // stops the parse.
-        XmlNode rootnode = appDoc.FirstChild.FirstChild;     //Root App file
+        XmlNode rootnode = appDoc.DocumentElement.FirstChild;     //Root App file
        
         arrNodes = new ArrayList();      //各种InCube Image and Text node类
         arrFiles = new ArrayList();      //记录APP中所有引用的资源
       
         try
         {
-            XmlNode tNode = xmlDoc.FirstChild;                  //XmlDeclaration
+            XmlNode tNode = xmlDoc.DocumentElement;             //Root element
 
             appWidth = int.Parse(tNode.Attributes["width"].Value);
             appHeight = int.Parse(tNode.Attributes["height"].Value);

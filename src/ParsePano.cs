@@ -39,9 +39,8 @@ public class ParsePano
 		}		
 		
 		if (isPanoXML == false) return;
-		// The mode is chosen from the first child node, so a leading XML declaration or comment
-		// makes it fall through to DAE.
-		switch(panoDoc.FirstChild.Name.ToLower())
+		// The mode is chosen from the root element, past a leading XML declaration or comment.
+		switch(panoDoc.DocumentElement.Name.ToLower())
 		{
 			case "mirarexpano":
 				xmlMode=ApplicationMode.Pano;
@@ -60,24 +59,24 @@ public class ParsePano
 		// Reset so that only a pano-rooted document with at least one child counts as a pano
 		// document.
 		isPanoXML=false;
-		if (xmlMode==ApplicationMode.Pano && panoDoc.FirstChild.ChildNodes.Count > 0)
+		if (xmlMode==ApplicationMode.Pano && panoDoc.DocumentElement.ChildNodes.Count > 0)
 		{
 			isPanoXML = true;
 			try
 			{
-				rootNode = panoDoc.FirstChild;
+				rootNode = panoDoc.DocumentElement;
 				appWidth = float.Parse(rootNode.Attributes["width"].Value);
 				appHeight = float.Parse(rootNode.Attributes["height"].Value);
 				scaleMode = int.Parse(rootNode.Attributes["scalemode"].Value);
 				// Updates the global scale factors as a side effect, before the pano list is read.
 				SystemConfigInfo.CalcAppMatrixSize(scaleMode,appWidth,appHeight);
-				for(int i=0;i<panoDoc.FirstChild.ChildNodes.Count;i++)
+				for(int i=0;i<panoDoc.DocumentElement.ChildNodes.Count;i++)
 				{
 					// Every child must carry a visible attribute, or the catch clears isPanoXML;
 					// with several visible panos the last one wins.
-					if (panoDoc.FirstChild.ChildNodes[i].Name.ToLower()=="pano" && panoDoc.FirstChild.ChildNodes[i].Attributes["visible"].Value=="1")
+					if (panoDoc.DocumentElement.ChildNodes[i].Name.ToLower()=="pano" && panoDoc.DocumentElement.ChildNodes[i].Attributes["visible"].Value=="1")
 					{
-						DefaultPanoID = panoDoc.FirstChild.ChildNodes[i].Attributes["id"].Value; 
+						DefaultPanoID = panoDoc.DocumentElement.ChildNodes[i].Attributes["id"].Value; 
 
 					}
 				}
@@ -97,13 +96,13 @@ public class ParsePano
 	public XmlNode GetPanoXML(string PanoID)
 	{
 		if (isPanoXML == false || panoDoc == null) return null;
-		for (int i=0; i< panoDoc.FirstChild.ChildNodes.Count; i++)
+		for (int i=0; i< panoDoc.DocumentElement.ChildNodes.Count; i++)
 		{
-			// Throws if any child before the match has no id attribute; returns the first match
-			// only.
-			if (panoDoc.FirstChild.ChildNodes[i].Attributes["id"].Value ==PanoID )
+			// Comments and children without an id are passed over; returns the first match only.
+			XmlElement child = panoDoc.DocumentElement.ChildNodes[i] as XmlElement;
+			if (child != null && child.HasAttribute("id") && child.GetAttribute("id") == PanoID)
 			{
-				return panoDoc.FirstChild.ChildNodes[i];
+				return child;
 			}
 		}
 		return null;

@@ -32,6 +32,12 @@ public class PanoTests
 		Assert.Equal(10f, view.x, 3);
 		Assert.Equal(30f, view.y, 3);
 		Assert.False(SystemConfigInfo.panoMouseCtrl.AutoRotation);
+
+		// A declaration and comments before the root and before its scenes change nothing.
+		Viewer.Open(Viewer.Variant(Viewer.Variant("pano.xml", "declared.xml", "<mirarexpano", "<?xml version=\"1.0\"?><!-- a --><mirarexpano"),
+			"declared.xml", "<pano id=\"p1\"", "<!-- b --><pano id=\"p1\""));
+		Assert.Equal("p1_front.png", Viewer.Face(PanoDirectionType.Front));
+		Assert.NotNull(Viewer.Drawn("Label", "'Scene one'"));
 	}
 
 	[Fact]

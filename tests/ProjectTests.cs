@@ -34,6 +34,9 @@ public class ProjectTests
 		Assert.Equal(30f, SystemConfigInfo.mainCamera.transform.eulerAngles.y, 3);
 		Assert.Equal(0.5f, Node("g2").alpha);
 
+		Viewer.Open(Viewer.Variant("project.xml", "declaredapp.xml", "<appmirarex", "<?xml version=\"1.0\"?><appmirarex"));
+		Assert.NotNull(Viewer.Drawn("Label", "'Welcome'"));
+
 		// An environment map puts each image on its named face; logo.png, also drawn in 2D, keeps its pixels.
 		Viewer.Open(Viewer.Variant("project.xml", "envmap.xml", "diffuseMap=\"wood.png\"",
 			"diffuseMap=\"wood.png\" environmentMap=\"p1_left.png,p1_right.png,p1_front.png,p1_back.png,p1_top.png,logo.png\""));

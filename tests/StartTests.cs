@@ -35,10 +35,10 @@ public class StartTests
 	[InlineData("<mirarexpano width='1' height='1' scalemode='0'><pano id='a' visible='1'/></mirarexpano>", ApplicationMode.Pano, true)]
 	[InlineData("<appmirarex width='1' height='1'/>", ApplicationMode.DAEPrj, false)]
 	[InlineData("<COLLADA/>", ApplicationMode.DAE, false)]
-	[InlineData("<?xml version='1.0'?><mirarexpano><pano id='a' visible='1'/></mirarexpano>", ApplicationMode.DAE, false)]
+	[InlineData("<?xml version='1.0'?><!-- a --><mirarexpano width='1' height='1' scalemode='0'><!-- b --><pano id='a' visible='1'/></mirarexpano>", ApplicationMode.Pano, true)]
 	[InlineData("<mirarexpano width='1' height='1' scalemode='0'><pano id='a'/></mirarexpano>", ApplicationMode.Pano, false)]
 	[InlineData("<broken", ApplicationMode.Unknown, false)]
-	public void DocumentModeComesFromItsFirstNode(string xml, ApplicationMode mode, bool isPano)
+	public void DocumentModeComesFromItsRootElement(string xml, ApplicationMode mode, bool isPano)
 	{
 		ParsePano parse = new ParsePano();
 		parse.ParsePanoString(xml);
