@@ -183,7 +183,7 @@ public class MouseOrbit : MonoBehaviour
         if (!SystemConfigInfo.EnabledMove) { return; }
         if (SystemConfigInfo.appMode == ApplicationMode.DAE && !MotionEnabled) { return; }
         // Only the first finger to start dragging steers; a second finger clears OnTouch so both
-        // are ignored until a new drag begins.
+        // are ignored until the first lifts and a new drag begins.
         if (dragFingerIndex == -1)
         {
             OnTouch = true;
@@ -213,7 +213,7 @@ public class MouseOrbit : MonoBehaviour
     {
         //拖拽手指没了，结束移动，如果有其他手指继续拖拽，
         //需要重新开始该手指的拖拽状态
-        if (fingerIndex == dragFingerIndex && OnTouch)
+        if (fingerIndex == dragFingerIndex)
         {
             dragFingerIndex = -1;
             OnTouch = false;

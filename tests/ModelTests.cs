@@ -123,6 +123,16 @@ public class ModelTests
 		// The orbit starts at the file camera's yaw of 180.
 		Assert.Equal(190f, SystemConfigInfo.mainCamera.transform.eulerAngles.y, 3);
 		Assert.Equal(20f, SystemConfigInfo.mainCamera.transform.position.magnitude, 3);
+		// A second finger's drag stops the orbit; once the first lifts, a new drag orbits again.
+		FingerGestures.RaiseFingerDragBegin(0, new Vector2(500, 400), new Vector2(500, 400));
+		FingerGestures.RaiseFingerDragBegin(1, new Vector2(600, 400), new Vector2(600, 400));
+		FingerGestures.RaiseFingerDragEnd(0, new Vector2(500, 400));
+		FingerGestures.RaiseFingerDragEnd(1, new Vector2(600, 400));
+		FingerGestures.RaiseFingerDragBegin(0, new Vector2(500, 400), new Vector2(500, 400));
+		FingerGestures.RaiseFingerDragMove(0, new Vector2(520, 400), new Vector2(20, 0));
+		Engine.Frame();
+		FingerGestures.RaiseFingerDragEnd(0, new Vector2(520, 400));
+		Assert.Equal(200f, SystemConfigInfo.mainCamera.transform.eulerAngles.y, 3);
 
 		FingerGestures.RaisePinchBegin(new Vector2(400, 300), new Vector2(600, 400));
 		FingerGestures.RaisePinchMove(new Vector2(400, 300), new Vector2(600, 400), 100);
