@@ -592,7 +592,7 @@ public class NodeInfo {
             Application.OpenURL(LinkTo);
         }
 
-        // Clearing content.image forces the swapped picture to be loaded again.
+        // Clearing content.image and the once-only flag lets the swapped picture load again.
         if (Pic1.Length > 0)
         {
             if (onClickToggle)
@@ -604,6 +604,7 @@ public class NodeInfo {
                 src = Pic0;
             }
             content.image = null;
+            isStartLoadImage = false;
         }
     }
 	#endregion  
