@@ -20,6 +20,7 @@ public class TriPoly {
 	/// </summary>
 	public int[] Patch(Vector3[] Points) {
 		mInputPoints = Points;
+		mIndices.Clear();
 		Main();
 		return Indices;
 	}

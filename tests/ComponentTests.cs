@@ -127,13 +127,15 @@ public class ComponentTests
 	public void TriPolyCutsSimplePolygonsAndReportsNone()
 	{
 		Vector3[] square = { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 1, 0) };
-		int[] indices = new TriPoly().Patch(square);
+		TriPoly tri = new TriPoly();
+		int[] indices = tri.Patch(square);
 		Assert.Equal(6, indices.Length);
 		Assert.Equal(1f, Area(square, indices), 4);
 
-		// An L shape, given clockwise: its reflex corner must not be cut off.
+		// An L shape, given clockwise: its reflex corner must not be cut off. The same TriPoly
+		// gives this polygon's triangles alone.
 		Vector3[] l = { new Vector3(0, 0, 0), new Vector3(0, 2, 0), new Vector3(1, 2, 0), new Vector3(1, 1, 0), new Vector3(2, 1, 0), new Vector3(2, 0, 0) };
-		indices = new TriPoly().Patch(l);
+		indices = tri.Patch(l);
 		Assert.Equal(12, indices.Length);
 		Assert.Equal(3f, Area(l, indices), 4);
 
