@@ -304,6 +304,7 @@ public class CreateMaterial
         TextureToCubemap(cm, CubemapFace.NegativeX, CubeFace(RightNX));
         TextureToCubemap(cm, CubemapFace.PositiveY, CubeFace(UpPY));
         TextureToCubemap(cm, CubemapFace.NegativeY, CubeFace(BottomNY));
+        cm.Apply();
 
 
         mt.SetTexture("_Cube", cm);

@@ -19,6 +19,10 @@ namespace UnityEngine
 		protected int w, h;
 		public int width { get { return w; } }
 		public int height { get { return h; } }
+
+		// The engine uploads the pixels set so far to the graphics card; here a draw reads them
+		// where they are.
+		public void Apply() { }
 	}
 
 	public class Texture2D : Texture
