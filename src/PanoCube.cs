@@ -20,7 +20,8 @@ public class PanoCube : MonoBehaviour {
 		textureEmpty.SetPixel(0, 0, new Color(0.3f, 0.3f, 0.3f, 1f));
 		textureEmpty.SetPixel(1, 0, new Color(0.4f, 0.4f, 0.4f, 1f));
 		textureEmpty.SetPixel(0, 1, new Color(0.4f, 0.4f, 0.4f, 1f));
-		textureEmpty.SetPixel(1, 0, new Color(0.3f, 0.3f, 0.3f, 1f));
+		textureEmpty.SetPixel(1, 1, new Color(0.3f, 0.3f, 0.3f, 1f));
+		textureEmpty.Apply();
 		mtBack = this.transform.gameObject.renderer.materials[0];
 		mtBottom = this.transform.gameObject.renderer.materials[1];
 		mtRight = this.transform.gameObject.renderer.materials[2];
