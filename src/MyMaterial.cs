@@ -1,15 +1,18 @@
 using UnityEngine;
+using System.Collections;
 
 public class MyMaterial : MonoBehaviour
 {
     public Texture2D texture;
 
 	// Use this for initialization
-	void Start () {
+	IEnumerator Start () {
 
-        // Reads texture at once without waiting for the download to finish.
+        // Waits for the download to finish before its texture is read, then releases it.
         WWW loader = new WWW(@"file://E:\tmpModel\BV3D1\floor.jpg");
+        yield return loader;
         renderer.material = CreateDiffuseMaterial(loader.texture, renderer.material);
+        loader.Dispose();
 	}
 
     /// <summary>
