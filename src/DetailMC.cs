@@ -128,10 +128,15 @@ public class DetailMC : MonoBehaviour {
 		float tmpheigth = SystemConfigInfo.loader.imageHeight;
 		float tmpwidth = SystemConfigInfo.loader.imageWidth;
 
-		// Scaling keeps the aspect ratio, e.g. limit 760 and a 1520x1900 image give 608x760.
+		// Scaling keeps the aspect ratio, e.g. limit 760 and a 1520x1900 image give 608x760; an
+		// image still wider than maxWidth then is scaled to that width.
 		if(tmpheigth>maxHeight-textHeight-titleHeight) {
 			imageHeight = maxHeight-textHeight-titleHeight;
 			imageWidth = imageHeight/tmpheigth*tmpwidth;
+			if(imageWidth>maxWidth) {
+				imageWidth = maxWidth;
+				imageHeight = imageWidth/tmpwidth*tmpheigth;
+			}
 		}
 		else if(tmpwidth>maxWidth) {
 			imageWidth = maxWidth;

@@ -107,6 +107,16 @@ public class PanoTests
 		Viewer.Click(Viewer.Drawn("Button", "close"));
 		Assert.Null(Viewer.Drawn("Window", "'Hall'"));
 		Assert.True(SystemConfigInfo.EnabledMove);
+
+		// On a narrower screen the scaled image is also kept within 800/5*4 = 640 wide.
+		GameObject main = ExampleHost.BuildScene();
+		Screen.width = 800;
+		ExampleHost.Open(main, Viewer.Data("pano.xml"));
+		Viewer.Click(Viewer.ButtonOver("info.png"));
+		Viewer.Frames(2);
+		image = Viewer.Drawn("Texture", "hall.png");
+		Assert.Equal(640f, image.rect.width, 3);
+		Assert.Equal(480f, image.rect.height, 3);
 	}
 
 	[Fact]
