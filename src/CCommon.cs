@@ -397,9 +397,9 @@ public static class CCommon
         int l = 0;
 		bool bFounded = false;
         
-        // For web or http bases only the file name is joined to the base and no file check is
-        // made.
-        if (Application.isWebPlayer || basepath.ToLower().StartsWith("http://") || basepath.Contains("http://") || (SystemConfigInfo.AppVersion ==2 && basepath.ToLower().StartsWith("file://")))
+        // For web, http or https bases only the file name is joined to the base and no file check
+        // is made.
+        if (Application.isWebPlayer || basepath.ToLower().StartsWith("http://") || basepath.Contains("http://") || basepath.ToLower().StartsWith("https://") || (SystemConfigInfo.AppVersion ==2 && basepath.ToLower().StartsWith("file://")))
         {
             l = filepath.LastIndexOfAny(chars);
             
@@ -510,7 +510,7 @@ public static class CCommon
     public static string GetBasePath(string objPath)
     {
         string bPathString = string.Empty;
-        if (!objPath.ToLower().Contains("http://"))
+        if (!objPath.ToLower().Contains("http://") && !objPath.ToLower().Contains("https://"))
         {
             bPathString = System.IO.Path.GetDirectoryName(objPath);
             
@@ -543,7 +543,7 @@ public static class CCommon
     /// <returns>The path string</returns>
     public static string FormatPath(string objPath)
     {
-        if (!objPath.ToLower().Contains(@"http://") && !objPath.ToLower().Contains(@"file://"))
+        if (!objPath.ToLower().Contains(@"http://") && !objPath.ToLower().Contains(@"https://") && !objPath.ToLower().Contains(@"file://"))
         {
             objPath = @"file://" + objPath;
         }

@@ -125,7 +125,7 @@ public class MyLoader : MonoBehaviour
 	public string GetBasePath(string objPath)
 	{
 		string result = string.Empty;
-		if (!objPath.ToLower().Contains("http://"))
+		if (!objPath.ToLower().Contains("http://") && !objPath.ToLower().Contains("https://"))
 		{
 			result = System.IO.Path.GetDirectoryName(objPath);
 			if (!objPath.ToLower().Contains("file://"))
@@ -143,7 +143,7 @@ public class MyLoader : MonoBehaviour
 
 	public string FormatPath(string objPath)
 	{
-		if (!objPath.ToLower().Contains("http://") && !objPath.ToLower().Contains("file://"))
+		if (!objPath.ToLower().Contains("http://") && !objPath.ToLower().Contains("https://") && !objPath.ToLower().Contains("file://"))
 		{
 			objPath = "file://" + objPath;
 		}

@@ -57,6 +57,10 @@ public class HelperTests
 		Assert.Equal("file://" + dir + "/map.png", CCommon.ResolvePath("C:\\art\\map.png".Replace('\\', '/'), basePath));
 		Assert.Equal("file://" + dir + "/none.png", CCommon.ResolvePath("x/none.png", basePath));
 		Assert.Equal("http://host/a/map.png", CCommon.ResolvePath("art/map.png", "http://host/a/"));
+		// A secure web address is kept as it is too.
+		Assert.Equal("https://host/a/", CCommon.GetBasePath("https://host/a/b.xml"));
+		Assert.Equal("https://host/a/b.xml", CCommon.FormatPath("https://host/a/b.xml"));
+		Assert.Equal("https://host/a/map.png", CCommon.ResolvePath("art/map.png", "https://host/a/"));
 	}
 
 	[Fact]

@@ -50,6 +50,7 @@ public class LoaderTests
 		Assert.Equal(5, ok);
 		Assert.Same(image, loader.image);
 		Assert.Same(image, loader.GetTexture2DFromLib("file://" + Viewer.Data("thumb1.png")));
+		Assert.Equal("https://host/a.png", loader.FormatPath("https://host/a.png"));
 	}
 
 	[Fact]
