@@ -17,6 +17,8 @@ public class AndroidInterface : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
+		// Documents and scripts write numbers with a dot, whatever the device's language.
+		System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		SystemConfigInfo.androidCtrl = this;
 		loader = (DAELoader)OBJ.GetComponent("DAELoader");
 		

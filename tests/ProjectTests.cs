@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +17,11 @@ public class ProjectTests
 	[Fact]
 	public void ProjectDrawsItsOverlaysAndAppliesItsMaterialsMeshesStageAndIni()
 	{
+		// On a device whose decimal separator is a comma, as its ini's alpha shows.
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
 		Viewer.Open("project.xml");
 		Assert.Equal(ApplicationMode.DAEPrj, SystemConfigInfo.appMode);
 		Assert.NotNull(Viewer.Drawn("Label", "'Welcome'"));
