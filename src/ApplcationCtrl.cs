@@ -98,7 +98,7 @@ public class ApplcationCtrl : MonoBehaviour {
 				SystemConfigInfo.guiApp.ClearAll();
 				SystemConfigInfo.daeLoader.ClearAll();
 				DAELoader.AutoMapMaterial = true;
-				SystemConfigInfo.panoMouseCtrl.MyEnabled = true;
+				SystemConfigInfo.panoBox.active = false;
 				SystemConfigInfo.mouseCtrl.MyEnabled = false;
 				SystemConfigInfo.loader.ClearAll();
 				// A new cache, so materials from the previous model are not reused.
