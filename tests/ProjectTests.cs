@@ -88,6 +88,14 @@ public class ProjectTests
 		Assert.True(Part("Sign").activeInHierarchy);
 		Viewer.Frames(1);
 		Assert.NotNull(Viewer.ButtonOver("logo.png"));
+
+		// The node's own once-only loader, from the cache, loads the toggled picture after a click too.
+		NodeInfo logo = Node("g9");
+		logo.content.image = null;
+		SystemConfigInfo.guiApp.CheckSrcPic0(logo);
+		logo.DoOnClicked();
+		SystemConfigInfo.guiApp.CheckSrcPic0(logo);
+		Assert.Equal("info.png", logo.content.image.name);
 	}
 
 	[Fact]
